@@ -22,8 +22,7 @@ namespace Fortune_Cookies_In_Bed
         public int Move_Speed;
         /// <summary>
         /// Frames left in a slide; each frame it drops by the absolute speed, so the slide ends
-        /// exactly at 0 only when Duration_Max divides by the speed (50 / 6 does not, 50 / 5
-        /// would).
+        /// exactly at 0 only when Duration_Max divides by the speed (50 by 5 and by 10).
         /// </summary>
         public int Move_Duration;
         public int Move_Amount;
@@ -31,8 +30,8 @@ namespace Fortune_Cookies_In_Bed
         /// Also the pixel spacing between covers in the carousel row.
         /// </summary>
         public int Duration_Max = 50;
-        public int Speed_Dpad = 6;
-        public int Speed_LS = 4;
+        public int Speed_Dpad = 5;
+        public int Speed_LS = 10;
         /// <summary>
         /// Frames for the zoom animation; the carousel cannot move while Zoom_Timer is above 0.
         /// </summary>

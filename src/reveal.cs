@@ -36,8 +36,8 @@ namespace Fortune_Cookies_In_Bed
         public float Short = 30;
         public float Long = 60;
         /// <summary>
-        /// Starts at zero, so the first slide in stage 0 has no length until it is set.
+        /// Length of the first slide in stage 0; later slides set it from Short.
         /// </summary>
-        public float Counter_Max;
+        public float Counter_Max = 10;
     }
 }
