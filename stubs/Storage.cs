@@ -39,7 +39,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         internal StorageContainer(string displayName)
         {
-            folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SavedGames", displayName);
+            folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "SavedGames", displayName);
             Directory.CreateDirectory(folder);
         }
 
