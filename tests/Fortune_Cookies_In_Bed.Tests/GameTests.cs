@@ -29,10 +29,13 @@ namespace Fortune_Cookies_In_Bed.Tests
 
         int[] Code(int fortune) { return game.On(() => ((List<combo>)game.Get("Combo"))[fortune].Button.ToArray()); }
 
+        /// <summary>Every fortune's code, written as "a,b,c,d".</summary>
+        List<string> Codes() { return game.On(() => ((List<combo>)game.Get("Combo")).Select(c => string.Join(",", c.Button)).ToList()); }
+
         void Enter(int[] code)
         {
             foreach (int button in code) game.Press((Pad)button);
-            game.Until(() => ((List<button>)game.Get("Button"))[3].Counter == ((List<button>)game.Get("Button"))[3].Counter_Max);
+            game.Until(() => { button last = ((List<button>)game.Get("Button"))[3]; return last.Counter == last.Counter_Max; });
         }
 
         bool[] Saved()
@@ -51,8 +54,7 @@ namespace Fortune_Cookies_In_Bed.Tests
         public void Start_LoadsEveryCodeThenSplashThenTitleWithRotatingAdvert()
         {
             Assert.Equal(new[] { "Load", "Splash", "Title" }, game.On(() => game.States.Take(3).Select(s => s.ToString()).ToList()));
-            List<string> codes = game.On(() => ((List<combo>)game.Get("Combo")).Select(c => string.Join(",", c.Button)).ToList());
-            Assert.Equal(202, codes.Distinct().Count());
+            Assert.Equal(202, Codes().Distinct().Count());
 
             game.ToMenu();
             int advert = game.Get<int>("Add.Number");
@@ -139,7 +141,7 @@ namespace Fortune_Cookies_In_Bed.Tests
         public void Play_CodeInNoCombo_FailsWithTheGong_AClearsTheEntry()
         {
             game.ToPlay();
-            HashSet<string> codes = game.On(() => ((List<combo>)game.Get("Combo")).Select(c => string.Join(",", c.Button)).ToHashSet());
+            HashSet<string> codes = Codes().ToHashSet();
             int[] missing = Enumerable.Range(0, 256).Select(n => new[] { n / 64, n / 16 % 4, n / 4 % 4, n % 4 }).First(c => !codes.Contains(string.Join(",", c)));
             bool[] before = Unlocked;
             Enter(missing);
