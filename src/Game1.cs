@@ -1866,23 +1866,22 @@ namespace Fortune_Cookies_In_Bed
                 // in the frames before.
                 IAsyncResult result = Storage_Device.BeginOpenContainer(File_Name, null, null);
                 result.AsyncWaitHandle.WaitOne();
-                StorageContainer container = Storage_Device.EndOpenContainer(result);
+                using StorageContainer container = Storage_Device.EndOpenContainer(result);
                 result.AsyncWaitHandle.Close();
 
                 string filename = File_Name + ".sav";
-                // The old file is deleted before writing, so a failed save can leave no file; any
-                // failure is dropped silently.
+                // The old file is deleted before writing, so a failed save can leave no file; the
+                // player is told that it failed.
                 if (container.FileExists(filename)) container.DeleteFile(filename);
 
-                Stream stream = container.CreateFile(filename);
+                using Stream stream = container.CreateFile(filename);
                 XmlSerializer serializer = new XmlSerializer(typeof(SaveGameData));
                 Save_Set();
                 serializer.Serialize(stream, savegamedata);
-                stream.Close();
-                container.Dispose();
             }
             catch
             {
+                Error_Call((PlayerIndex)Primary_Pad, "Save Failed", "Your progress could not be saved to your Storage Device", new List<string> { "Ok" }, MessageBoxIcon.Warning);
             }
         }
 
@@ -1921,7 +1920,7 @@ namespace Fortune_Cookies_In_Bed
                         return;
                     }
 
-                    Stream stream = Storage_Container.OpenFile(filename, FileMode.Open);
+                    using Stream stream = Storage_Container.OpenFile(filename, FileMode.Open);
                     XmlSerializer serializer = new XmlSerializer(typeof(SaveGameData));
                     savegamedata = (SaveGameData)serializer.Deserialize(stream);
                     Load_Set();
@@ -1932,6 +1931,7 @@ namespace Fortune_Cookies_In_Bed
             }
             catch
             {
+                if (Storage_Container != null) Storage_Container.Dispose();
                 // The error shown depends on how far loading got: no container attempt means the
                 // selector was cancelled, no container means the device was removed, otherwise the
                 // file failed to read.

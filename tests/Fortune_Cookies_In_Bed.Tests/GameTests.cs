@@ -82,7 +82,7 @@ namespace Fortune_Cookies_In_Bed.Tests
         }
 
         [Fact]
-        public void CorruptSave_ShowsItsMessageAndReturnsToPressStart()
+        public void SaveErrors_CorruptSaveReturnsToPressStart_AFailedSaveIsReported()
         {
             game.ToPressStart();
             File.WriteAllText(game.SavePath, "not a save");
@@ -91,6 +91,22 @@ namespace Fortune_Cookies_In_Bed.Tests
             game.Until(() => (bool)game.Get("Press_Start") && game.State == "Title" && game.Idle);
             Assert.False(game.Get<bool>("DataLoaded"));
             File.Delete(game.SavePath);
+
+            game.ToPlay();
+            Unlock(0);
+            File.Delete(game.SavePath);
+            Directory.CreateDirectory(game.SavePath);
+            try
+            {
+                Enter(Code(42));
+                game.Press(Pad.A);
+                game.Until(() => (bool)game.Get("Unlock.Active"), 600);
+                game.Answer("Save Failed", "1");
+            }
+            finally { Directory.Delete(game.SavePath); }
+            Assert.Equal("Play", game.State);
+            Assert.True(Unlocked[42]);
+            Unlock(0);
         }
 
         [Fact]
