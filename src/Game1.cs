@@ -1225,7 +1225,7 @@ namespace Fortune_Cookies_In_Bed
                     Shake_Counter--;
                     // While Shake_Counter runs, a random offset within ±3 px is applied each
                     // frame.
-                    Shake = new Vector2(MyMath.Lerp(-3f, 3f), MyMath.Lerp(-3f, 3f));
+                    Shake = new Vector2(MyMath.GetRandomFloat(-3f, 3f), MyMath.GetRandomFloat(-3f, 3f));
                 }
                 else Shake = Vector2.Zero;
             }
@@ -1656,7 +1656,7 @@ namespace Fortune_Cookies_In_Bed
                     // 250 stars at random angles and speeds (1 to 25) burst from the centre with
                     // the shake.
                     for (int a = 0; a < 250; a++)
-                        Star.Add(new Particle(image_star, new Vector2(640f, 360f), MyMath.GetVector(MathHelper.ToRadians(MyMath.Lerp(0f, 360f))) * MyMath.Lerp(1f, 25f), MyMath.Color_Pastel(), MathHelper.ToRadians(MyMath.Lerp(0f, 360f))));
+                        Star.Add(new Particle(image_star, new Vector2(640f, 360f), MyMath.GetVector(MathHelper.ToRadians(MyMath.GetRandomFloat(0f, 360f))) * MyMath.GetRandomFloat(1f, 25f), MyMath.Color_Pastel(), MathHelper.ToRadians(MyMath.GetRandomFloat(0f, 360f))));
                     MySoundBank.PlayCue("boom");
                 }
             }

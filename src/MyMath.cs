@@ -9,14 +9,14 @@ namespace Fortune_Cookies_In_Bed
         {
             // Angle is measured clockwise from straight up, since screen Y grows downward; (0,-1)
             // gives 0 and (1,0) gives PI/2.
-            return (float)System.Math.Atan2((double)Vector.X, (double)-Vector.Y);
+            return (float)System.Math.Atan2(Vector.X, -Vector.Y);
 
         }
 
         public static Vector2 GetVector(float Angle)
         {
             // Inverse of GetAngle: angle 0 gives (0,-1), pointing up the screen.
-            return new Vector2((float)System.Math.Sin((double)Angle), -(float)System.Math.Cos((double)Angle));
+            return new Vector2((float)System.Math.Sin(Angle), -(float)System.Math.Cos(Angle));
         }
 
         public static Vector2 PointTo(Vector2 Source, Vector2 Target)
@@ -33,12 +33,12 @@ namespace Fortune_Cookies_In_Bed
         {
             // Max is inclusive here, unlike Random.Next; GetRNDInteger(1, 3) returns 1, 2 or 3.
             // Max of int.MaxValue overflows.
-            return (int)MyMath.RND.Next(Min, Max + 1);
+            return MyMath.RND.Next(Min, Max + 1);
         }
 
         public static int GetRandomInteger(int Min, int Max)
         {
-            return (int)randomize.Next(Min, Max + 1);
+            return randomize.Next(Min, Max + 1);
         }
 
         public static double GetRandomDouble()
@@ -52,11 +52,9 @@ namespace Fortune_Cookies_In_Bed
         /// </summary>
         private static System.Random RND = new System.Random(1);
 
-        public static float Lerp(float a, float b)
+        public static float GetRandomFloat(float Min, float Max)
         {
-
-            // Returns a random value between a and b rather than a fixed blend.
-            return MathHelper.Lerp(a, b, (float)randomize.NextDouble());
+            return MathHelper.Lerp(Min, Max, (float)randomize.NextDouble());
         }
 
         public static float WrapAngle360(float angle)
@@ -93,12 +91,12 @@ namespace Fortune_Cookies_In_Bed
         {
             // Each channel is at least 128, keeping colours light; the upper bound 256 is
             // exclusive, so 255 is the top.
-            return new Color((byte)randomize.Next(128, 256), (byte)randomize.Next(128, 256), (byte)randomize.Next(128, 256));
+            return new Color(randomize.Next(128, 256), randomize.Next(128, 256), randomize.Next(128, 256));
         }
 
         public static Color Color_All()
         {
-            return new Color((byte)randomize.Next(0, 256), (byte)randomize.Next(0, 256), (byte)randomize.Next(0, 256));
+            return new Color(randomize.Next(0, 256), randomize.Next(0, 256), randomize.Next(0, 256));
         }
     }
 }
