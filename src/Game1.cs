@@ -290,8 +290,8 @@ namespace Fortune_Cookies_In_Bed
 
             // The doors slide from off-screen (x -360 and 1640) to meet at the centre as Fade goes
             // 0 to Fade_Speed.
-            spriteBatch.Draw(image_door, new Vector2(MathHelper.Lerp(-360f, 360f, (float)Fade / (float)Fade_Speed), 360f), null, Color.White, 0f, new Vector2(image_door.Width / 2, image_door.Height / 2), 1f, SpriteEffects.None, 0f);
-            spriteBatch.Draw(image_door, new Vector2(MathHelper.Lerp(1640f, 920f, (float)Fade / (float)Fade_Speed), 360f), null, Color.White, 0f, new Vector2(image_door.Width / 2, image_door.Height / 2), 1f, SpriteEffects.FlipHorizontally, 0f);
+            spriteBatch.Draw(image_door, new Vector2(MathHelper.Lerp(-360f, 360f, (float)Fade / Fade_Speed), 360f), null, Color.White, 0f, new Vector2(image_door.Width / 2, image_door.Height / 2), 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(image_door, new Vector2(MathHelper.Lerp(1640f, 920f, (float)Fade / Fade_Speed), 360f), null, Color.White, 0f, new Vector2(image_door.Width / 2, image_door.Height / 2), 1f, SpriteEffects.FlipHorizontally, 0f);
 
             spriteBatch.End();
             base.Draw(gameTime);
@@ -851,7 +851,7 @@ namespace Fortune_Cookies_In_Bed
             int cover_y = 300;
             int strip_y = 154;
 
-            spriteBatch.Draw(image_mirovia_back, Vector2.Zero, new Color(255, 255, 255, 255));
+            spriteBatch.Draw(image_mirovia_back, Vector2.Zero, Color.White);
             spriteBatch.Draw(image_mirovia_coin, new Vector2(640f, 467f), null, Color.White, MathHelper.ToRadians(Coin), new Vector2(image_mirovia_coin.Width / 2, image_mirovia_coin.Height / 2), 1f, SpriteEffects.None, 0f);
             spriteBatch.Draw(image_mirovia_logo, new Vector2(640f, 467f), null, Color.White, 0f, new Vector2(image_mirovia_logo.Width / 2, image_mirovia_logo.Height / 2), 1f, SpriteEffects.None, 0f);
             spriteBatch.Draw(image_mirovia_bar, new Vector2(640 - image_mirovia_bar.Width / 2, 72f), Color.White);
@@ -859,7 +859,7 @@ namespace Fortune_Cookies_In_Bed
 
             // Goes 1 to 0 as a slide runs, blending the centred and next covers between 0.3 and
             // the side scale.
-            float progress = (float)MIROVIA.Move_Duration / (float)MIROVIA.Duration_Max;
+            float progress = (float)MIROVIA.Move_Duration / MIROVIA.Duration_Max;
 
             for (int c = 0; c < image_covers.Length; c++)
             {
@@ -1592,7 +1592,7 @@ namespace Fortune_Cookies_In_Bed
                         for (int b = 0; b < 16; b++)
                         {
                             Vector2 direction = MyMath.GetVector(MathHelper.ToRadians(b * 22.5f));
-                            Vector2 position = Button[a].Position + direction * (float)image_button[0].Width / 2f;
+                            Vector2 position = Button[a].Position + direction * image_button[0].Width / 2f;
                             float rotation = MyMath.GetAngle(MyMath.PointTo(Button[a].Position, position));
                             if (Button[a].Image == image_button[0]) Star.Add(new Particle(image_star, position, direction * 5f, Color.LightGreen, rotation));
                             if (Button[a].Image == image_button[1]) Star.Add(new Particle(image_star, position, direction * 5f, Color.LightCoral, rotation));
@@ -1636,7 +1636,7 @@ namespace Fortune_Cookies_In_Bed
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             for (int a = 0; a < Star.Count; a++)
-                spriteBatch.Draw(Star[a].Image, Star[a].Position, null, new Color((int)Star[a].Colour.R, (int)Star[a].Colour.G, (int)Star[a].Colour.B) * MathHelper.Lerp(0f, 1f, Star[a].Life / Star[a].Life_Max), Star[a].Rotation, new Vector2(Star[a].Image.Width / 2, Star[a].Image.Height / 2), MathHelper.Lerp(0f, 1f, Star[a].Life / Star[a].Life_Max), SpriteEffects.None, 0f);
+                spriteBatch.Draw(Star[a].Image, Star[a].Position, null, new Color(Star[a].Colour.R, Star[a].Colour.G, Star[a].Colour.B) * MathHelper.Lerp(0f, 1f, Star[a].Life / Star[a].Life_Max), Star[a].Rotation, new Vector2(Star[a].Image.Width / 2, Star[a].Image.Height / 2), MathHelper.Lerp(0f, 1f, Star[a].Life / Star[a].Life_Max), SpriteEffects.None, 0f);
             spriteBatch.End();
             spriteBatch.Begin();
         }
