@@ -95,7 +95,7 @@ namespace Fortune_Cookies_In_Bed
         /// Whether the music was already paused before Pause_Game, so unpausing does not resume
         /// music the fail gong paused.
         /// </summary>
-        bool Game_Paused;
+        bool Music_Was_Paused;
         int Selected;
         /// <summary>
         /// Which of the four end images shows under a fortune, 0 to 3, wrapping.
@@ -1789,14 +1789,14 @@ namespace Fortune_Cookies_In_Bed
         void Pause_Game()
         {
             // Records whether music was already paused, so UnPause_Game leaves it that way.
-            Game_Paused = Music.IsPaused;
+            Music_Was_Paused = Music.IsPaused;
             if (Music.IsPlaying) Music.Pause();
             Pause = true;
         }
 
         void UnPause_Game()
         {
-            if (Music.IsPaused && !Game_Paused) Music.Resume();
+            if (Music.IsPaused && !Music_Was_Paused) Music.Resume();
             Pause = false;
             Guide_Paused = false;
             // Stopping the video after a Guide pause is fine, since no video started then.
