@@ -1803,7 +1803,7 @@ namespace Fortune_Cookies_In_Bed
             player.Stop();
         }
 
-        void Error_Call(PlayerIndex player, string title, string text, List<string> buttons, MessageBoxIcon alert)
+        void Error_Call(PlayerIndex player, string title, string text, List<string> buttons, MessageBoxIcon icon)
         {
             Error.Player = player;
             Error.Show = true;
@@ -1811,7 +1811,7 @@ namespace Fortune_Cookies_In_Bed
             Error.Title = title;
             Error.Text = text;
             Error.Buttons = buttons;
-            Error.Alert = alert;
+            Error.Icon = icon;
         }
 
         void Error_Show()
@@ -1824,7 +1824,7 @@ namespace Fortune_Cookies_In_Bed
             {
                 try
                 {
-                    // Every box is shown with the Alert icon, whatever Error.Alert holds; a throw
+                    // Every box is shown with the Alert icon, whatever Error.Icon holds; a throw
                     // from a busy Guide leaves Requested set and it is retried next frame.
                     Error.Result = Guide.BeginShowMessageBox(Error.Player, Error.Title, Error.Text, Error.Buttons, 0, MessageBoxIcon.Alert, null, null);
                     Error.Requested = false;

@@ -27,6 +27,6 @@ namespace Fortune_Cookies_In_Bed
         public String Title;
         public String Text;
         public List<String> Buttons = new List<String>();
-        public MessageBoxIcon Alert;
+        public MessageBoxIcon Icon;
     }
 }
