@@ -369,7 +369,7 @@ namespace Fortune_Cookies_In_Bed
 
             // Gives each of the 202 fortunes a distinct four-button code; 4^4 = 256 codes exist,
             // so the retry loop always ends.
-            for (int i = 0; i < 202; i++)
+            for (int i = 0; i < Unlocked.Length; i++)
             {
                 Combo.Add(new combo());
                 combo current = Combo[Combo.Count - 1];
@@ -1462,7 +1462,7 @@ namespace Fortune_Cookies_In_Bed
                 {
                     Selected--;
                     // The list wraps 0 to 201.
-                    if (Selected == -1) Selected = 201;
+                    if (Selected == -1) Selected = Unlocked.Length - 1;
                     Move_Pressed = true;
                     // Stick scrolling plays the nav sound only on every third item, so repeated
                     // moves do not flood the audio.
@@ -1474,7 +1474,7 @@ namespace Fortune_Cookies_In_Bed
                 if (!Move_Pressed)
                 {
                     Selected++;
-                    if (Selected == 202) Selected = 0;
+                    if (Selected == Unlocked.Length) Selected = 0;
                     Move_Pressed = true;
                     if (Control.ThumbSticks.Left.Y == 0f || Selected % 3 == 0) MySoundBank.PlayCue("nav");
                 }
@@ -1544,7 +1544,7 @@ namespace Fortune_Cookies_In_Bed
         {
             spriteBatch.Draw(image_stage, Vector2.Zero, Color.White);
 
-            for (int a = 0; a < 202; a++)
+            for (int a = 0; a < Unlocked.Length; a++)
             {
                 // Rows are 25 px apart with the selected one at y 360.
                 Vector2 position = new Vector2(640f, 360 - Selected * 25 + a * 25);
@@ -1949,19 +1949,19 @@ namespace Fortune_Cookies_In_Bed
 
         void Create_Set()
         {
-            for (int a = 0; a < 202; a++) Unlocked[a] = false;
+            for (int a = 0; a < Unlocked.Length; a++) Unlocked[a] = false;
         }
 
         void Load_Set()
         {
             // Assumes the saved array has all 202 entries; a shorter one throws and lands in the
             // corrupt-save message.
-            for (int a = 0; a < 202; a++) Unlocked[a] = savegamedata.Unlocked[a];
+            for (int a = 0; a < Unlocked.Length; a++) Unlocked[a] = savegamedata.Unlocked[a];
         }
 
         void Save_Set()
         {
-            for (int a = 0; a < 202; a++) savegamedata.Unlocked[a] = Unlocked[a];
+            for (int a = 0; a < Unlocked.Length; a++) savegamedata.Unlocked[a] = Unlocked[a];
         }
 
         void Check_Profile()
