@@ -357,7 +357,8 @@ namespace Fortune_Cookies_In_Bed
             for (int i = 0; i < image_end_right.Length; i++)
                 image_end_right[i] = Content.Load<Texture2D>("endright" + i.ToString());
 
-            // The combinations are built once per run, so they are not the same between sessions.
+            // The combinations are built once per run from MyMath's fixed seed, so every session has
+            // the same codes.
             Init_Game();
             FadeTo(state.Splash);
         }

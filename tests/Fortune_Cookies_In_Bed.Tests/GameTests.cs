@@ -12,7 +12,7 @@ using Xunit;
 namespace Fortune_Cookies_In_Bed.Tests
 {
     /// <summary>
-    /// Each job, played on the virtual pad through the one running Game1, then the rules they rest on.
+    /// Each feature, played on the virtual pad through the one running Game1, then the rules they rest on.
     /// </summary>
     public class GameTests : IClassFixture<GameFixture>
     {
