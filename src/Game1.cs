@@ -1912,8 +1912,7 @@ namespace Fortune_Cookies_In_Bed
                     // the file gets real contents.
                     if (!Storage_Container.FileExists(filename))
                     {
-                        Stream created = Storage_Container.CreateFile(filename);
-                        created.Close();
+                        Storage_Container.CreateFile(filename).Close();
                         Create_Set();
                         SaveGameRequested = 30;
                         Storage_Container.Dispose();
